@@ -594,7 +594,7 @@ public class CastingScreen : MecanimEventHandler
 		// The next pass starts only after every occupied slot has a decision.
 		foreach (var card in activeCards)
 		{
-			if (card && card.state == ActorCard.ApprovalState.NEUTRAL)
+			if (card && card.state == ActorCard.ApprovalState.UNDECIDED)
 			{
 				return;
 			}

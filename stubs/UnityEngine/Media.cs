@@ -1,0 +1,219 @@
+// Stand-in for Unity's audio, particles, textures and cameras. Nothing is heard or drawn: a source
+// plays for its clip's length in simulated time, a camera renders blank pixels, and a texture
+// encodes to a real PNG of its pixels.
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        public float length { get; private set; }
+
+        /// <summary>Reads the length from a RIFF/WAVE file: data bytes over bytes per second.</summary>
+        internal static AudioClip FromWav(byte[] wav)
+        {
+            int byteRate = 0, dataSize = 0;
+            for (int pos = 12; pos + 8 <= wav.Length;)
+            {
+                string id = System.Text.Encoding.ASCII.GetString(wav, pos, 4);
+                int size = BitConverter.ToInt32(wav, pos + 4);
+                if (id == "fmt ")
+                    byteRate = BitConverter.ToInt32(wav, pos + 16);
+                else if (id == "data")
+                    dataSize = Math.Min(size, wav.Length - pos - 8);
+                pos += 8 + size + (size & 1);
+            }
+            return new AudioClip { length = byteRate > 0 ? (float)dataSize / byteRate : 0 };
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public bool loop;
+        public float volume = 1;
+
+        bool playing;
+        double startedAt;
+
+        public bool isPlaying
+        {
+            get { return playing && clip && (loop || Engine.time - startedAt < clip.length - 1e-6); }
+        }
+
+        public void Play()
+        {
+            playing = clip;
+            startedAt = Engine.time;
+        }
+
+        public void Stop() { playing = false; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = true;
+            Debug.Log("Particles playing: " + name);
+        }
+    }
+
+    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
+
+    public class Texture : Object
+    {
+        public int width { get; protected set; }
+        public int height { get; protected set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        Color[] pixels;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color[width * height];
+        }
+
+        internal static Texture2D FromPngHeader(byte[] png)
+        {
+            Func<int, int> bigEndian = at => (png[at] << 24) | (png[at + 1] << 16) | (png[at + 2] << 8) | png[at + 3];
+            return new Texture2D(bigEndian(16), bigEndian(20));
+        }
+
+        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
+
+        /// <summary>Copies from the active render target, whose pixels are blank (opaque black).</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            for (int y = 0; y < (int)source.height && destY + y < height; y++)
+                for (int x = 0; x < (int)source.width && destX + x < width; x++)
+                    SetPixel(destX + x, destY + y, Color.black);
+        }
+
+        public void Apply() { }
+
+        /// <summary>An 8-bit RGBA PNG of the pixels, rows from the top.</summary>
+        public byte[] EncodeToPNG()
+        {
+            MemoryStream raw = new MemoryStream();
+            for (int y = height - 1; y >= 0; y--)
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < width; x++)
+                {
+                    Color c = GetPixel(x, y);
+                    foreach (float channel in new[] { c.r, c.g, c.b, c.a })
+                        raw.WriteByte((byte)Math.Round(Math.Clamp(channel, 0f, 1f) * 255));
+                }
+            }
+            MemoryStream compressed = new MemoryStream();
+            using (ZLibStream z = new ZLibStream(compressed, CompressionLevel.Optimal, true))
+                raw.WriteTo(z);
+
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            byte[] header = new byte[13];
+            WriteBigEndian(header, 0, width);
+            WriteBigEndian(header, 4, height);
+            header[8] = 8;
+            header[9] = 6;
+            Chunk(png, "IHDR", header);
+            Chunk(png, "IDAT", compressed.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void WriteBigEndian(byte[] buffer, int at, int value)
+        {
+            buffer[at] = (byte)(value >> 24);
+            buffer[at + 1] = (byte)(value >> 16);
+            buffer[at + 2] = (byte)(value >> 8);
+            buffer[at + 3] = (byte)value;
+        }
+
+        static readonly uint[] crcTable = Enumerable.Range(0, 256).Select(n =>
+        {
+            uint c = (uint)n;
+            for (int k = 0; k < 8; k++)
+                c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+            return c;
+        }).ToArray();
+
+        static void Chunk(Stream png, string type, byte[] data)
+        {
+            byte[] buffer = new byte[12 + data.Length];
+            WriteBigEndian(buffer, 0, data.Length);
+            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, buffer, 4);
+            data.CopyTo(buffer, 8);
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < 8 + data.Length; i++)
+                crc = crcTable[(crc ^ buffer[i]) & 0xFF] ^ (crc >> 8);
+            WriteBigEndian(buffer, 8 + data.Length, (int)~crc);
+            png.Write(buffer);
+        }
+    }
+
+    public class RenderTexture : Texture
+    {
+        public static RenderTexture active { get; set; }
+
+        RenderTexture(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
+        {
+            return new RenderTexture(width, height);
+        }
+
+        public static void ReleaseTemporary(RenderTexture temp) { Destroy(temp); }
+    }
+
+    /// <summary>An orthographic camera: world units map to pixels by orthographicSize, centred on its position.</summary>
+    public class Camera : Behaviour
+    {
+        public RenderTexture targetTexture;
+        public float orthographicSize = 5;
+        public int cullingMask = -1;
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (GameObject root in Engine.RootObjects)
+                    foreach (GameObject go in Engine.Subtree(root))
+                        if (go.tag == "MainCamera" && go.GetComponent<Camera>() is Camera c && c.isActiveAndEnabled)
+                            return c;
+                return null;
+            }
+        }
+
+        public int pixelWidth { get { return targetTexture ? targetTexture.width : Screen.width; } }
+        public int pixelHeight { get { return targetTexture ? targetTexture.height : Screen.height; } }
+
+        /// <summary>Renders nothing: the renderer is not rebuilt.</summary>
+        public void Render() { }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            float scale = pixelHeight / (2 * orthographicSize);
+            Vector3 offset = position - transform.position;
+            return new Vector3(offset.x * scale + pixelWidth / 2f, offset.y * scale + pixelHeight / 2f, offset.z);
+        }
+    }
+}

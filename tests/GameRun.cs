@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the player does, on a save folder of its own, and drives it with the
+/// player's commands.
+/// </summary>
+static class GameRun
+{
+	public static string SaveFolder { get; private set; }
+
+	/// <summary>A clean engine and a new, empty save folder.</summary>
+	public static void Fresh(RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
+	{
+		SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
+		Restart(platform);
+	}
+
+	/// <summary>A clean engine on the same save folder, as a new run of the player.</summary>
+	public static void Restart(RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
+	{
+		Engine.Reset();
+		Application.platform = platform;
+	}
+
+	/// <summary>Starts the game through GameScene and runs its first second.</summary>
+	public static void Start(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, bool keepSave = false)
+	{
+		if (keepSave)
+			Restart(platform);
+		else
+			Fresh(platform);
+		Engine.Start(typeof(GameScene).Assembly);
+		Engine.Run(1);
+	}
+
+	/// <summary>Runs the commands; returns what the player said of them, a line each.</summary>
+	public static string Do(params string[] commands)
+	{
+		return string.Join("\n", commands.Select(EventSystem.Execute));
+	}
+
+	public static string Screen { get { return EventSystem.DescribeScreen(); } }
+
+	/// <summary>The first active component of the type under the screen canvas or the scene's roots.</summary>
+	public static T Find<T>() where T : Component
+	{
+		foreach (GameObject root in Engine.RootObjects)
+		{
+			T found = root.GetComponentInChildren<T>();
+			if (found)
+				return found;
+		}
+		return null;
+	}
+}
