@@ -153,7 +153,7 @@ namespace UnityEngine.EventSystems
             return "";
         }
 
-        /// <summary>The screen as text: each active object under the canvas, indented, with its UI state.</summary>
+        /// <summary>The screen as text: each active object under the canvas, indented, with its UI and animator state.</summary>
         public static string DescribeScreen()
         {
             StringBuilder text = new StringBuilder();
@@ -161,11 +161,11 @@ namespace UnityEngine.EventSystems
                 Cursor.visible ? "shown" : "hidden", Cursor.Texture ? " (" + Cursor.Texture.name + ")" : "");
             GameObject canvas = ScreenCanvas;
             if (canvas != null)
-                Describe(canvas, 0, canvas, text);
+                Describe(canvas, 0, text);
             return text.ToString();
         }
 
-        static void Describe(GameObject go, int depth, GameObject canvas, StringBuilder text)
+        static void Describe(GameObject go, int depth, StringBuilder text)
         {
             text.Append(new string(' ', depth * 2)).Append(go.name);
             foreach (Component c in go.components)
@@ -180,7 +180,7 @@ namespace UnityEngine.EventSystems
                     text.AppendFormat(CultureInfo.InvariantCulture, " [slider {0:F2}]", slider.value);
                 else if (c is InputField field)
                     text.Append(" [input \"").Append(field.text).Append("\"]");
-                else if (c is Animator animator && go.transform.parent != null && go.transform.parent.gameObject == canvas)
+                else if (c is Animator animator)
                     text.Append(" {").Append(animator.Describe()).Append('}');
                 if (c is Selectable selectable && !selectable.IsInteractable())
                     text.Append(" (not interactable)");
@@ -188,7 +188,7 @@ namespace UnityEngine.EventSystems
             text.Append('\n');
             foreach (Transform child in go.transform.m_Children)
                 if (child.gameObject.activeInHierarchy)
-                    Describe(child.gameObject, depth + 1, canvas, text);
+                    Describe(child.gameObject, depth + 1, text);
         }
     }
 }
