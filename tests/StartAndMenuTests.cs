@@ -94,8 +94,9 @@ public class StartAndMenuTests
 		StartWithProgress();
 		GameRun.Do("click settingsButton", "drag volumeSliderMusic 0.3", "drag volumeSliderVoice 0.5");
 		Assert.Equal(0.3f, SoundManager.Instance.MusicVolume);
-		Assert.True(SoundManager.Instance.isVoicePlaying || Debug.history.Last().Contains("SoundTestVoice"));
+		Assert.Contains("[audio] Voice plays SoundTestVoice at volume 0.50", Debug.history);
 		GameRun.Do("drag volumeSliderSFX 0.2", "click printingToggle");
+		Assert.Contains("[audio] click plays click at volume 0.20", Debug.history);
 		Assert.Equal(0.2f, SoundManager.Instance.SfxVolume);
 		Assert.False(Player.Instance.PrintingEnabled);
 		GameRun.Do("click resetProgressButton", "click closeButton");

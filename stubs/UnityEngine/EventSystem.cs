@@ -159,6 +159,11 @@ namespace UnityEngine.EventSystems
             StringBuilder text = new StringBuilder();
             text.AppendFormat(CultureInfo.InvariantCulture, "--- screen at {0:F2} s; cursor {1}{2} ---\n", Time.time,
                 Cursor.visible ? "shown" : "hidden", Cursor.Texture ? " (" + Cursor.Texture.name + ")" : "");
+            List<string> playing = Engine.RootObjects.SelectMany(Engine.Subtree).SelectMany(g => g.GetComponents<AudioSource>())
+                .Where(a => a.isActiveAndEnabled && a.isPlaying)
+                .Select(a => string.Format(CultureInfo.InvariantCulture, "{0}: {1} at {2:F2}{3}", a.name, a.clip.name, a.volume, a.loop ? ", looping" : "")).ToList();
+            if (playing.Count > 0)
+                text.Append("audio: ").Append(string.Join("; ", playing)).Append('\n');
             GameObject canvas = ScreenCanvas;
             if (canvas != null)
                 Describe(canvas, 0, text);
@@ -171,7 +176,11 @@ namespace UnityEngine.EventSystems
             foreach (Component c in go.components)
             {
                 if (c is Text label)
+                {
                     text.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+                    if (label.color != Text.defaultColor)
+                        text.AppendFormat(" (colour #{0:X2}{1:X2}{2:X2})", (int)(label.color.r * 255), (int)(label.color.g * 255), (int)(label.color.b * 255));
+                }
                 else if (c is Button)
                     text.Append(" [button]");
                 else if (c is Toggle toggle)

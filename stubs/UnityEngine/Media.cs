@@ -44,10 +44,13 @@ namespace UnityEngine
             get { return playing && clip && (loop || Engine.time - startedAt < clip.length - 1e-6); }
         }
 
+        /// <summary>The audio output: says what starts playing, then plays it in silence.</summary>
         public void Play()
         {
             playing = clip;
             startedAt = Engine.time;
+            if (playing)
+                Debug.Write("audio", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} plays {1} at volume {2:F2}", name, clip.name, volume));
         }
 
         public void Stop() { playing = false; }

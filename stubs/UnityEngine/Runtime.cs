@@ -87,7 +87,7 @@ namespace UnityEngine
         /// <summary>Every line logged since the last Engine.Reset, as printed.</summary>
         public static readonly List<string> history = new List<string>();
 
-        static void Write(string kind, object message)
+        internal static void Write(string kind, object message)
         {
             string line = "[" + kind + "] " + message;
             history.Add(line);

@@ -175,7 +175,9 @@ namespace UnityEngine.UI
     public class Text : MonoBehaviour
     {
         [SerializeField] string m_Text = "";
-        public Color color = new Color(50f / 255, 50f / 255, 50f / 255);
+        internal static readonly Color defaultColor = new Color(50f / 255, 50f / 255, 50f / 255);
+
+        public Color color = defaultColor;
         public Font font;
 
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
