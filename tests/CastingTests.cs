@@ -1,0 +1,234 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class CastingTests
+{
+	/// <summary>A new game at the main menu, past its tutorial.</summary>
+	public static void ToMainMenu()
+	{
+		GameRun.Start();
+		GameRun.Do("wait 2", "click newGameButton", "wait 1");
+		ClickThroughMessages();
+	}
+
+	public static void ClickThroughMessages()
+	{
+		for (TutorialMessagePanel panel = GameRun.Find<TutorialMessagePanel>(); panel; panel = GameRun.Find<TutorialMessagePanel>())
+			GameRun.Do("click " + panel.name);
+	}
+
+	/// <summary>From the main menu, the level typed into the level field, past the casting tutorial.</summary>
+	public static CastingScreen StartLevel(string levelID, string genreButton = "movieButtonScary")
+	{
+		GameRun.Do("type levelField " + levelID, "click " + genreButton, "wait 1");
+		ClickThroughMessages();
+		GameRun.Do("wait 1");
+		return GameRun.Find<CastingScreen>();
+	}
+
+	static ActorCard Card(CastingScreen casting, int number)
+	{
+		return casting.transform.Find("ActorCard" + number).GetComponent<ActorCard>();
+	}
+
+	static string RoundTrait()
+	{
+		return Debug.history.Last(line => line.Contains("Starting round")).Split(' ').Last();
+	}
+
+	/// <summary>
+	/// Decides each active card as the round's trait asks, the first one wrongly once when asked,
+	/// until the casting screen is gone; returns how many decisions were wrong.
+	/// </summary>
+	static int PlayToTheEnd(CastingScreen casting, bool oneWrong)
+	{
+		int wrong = 0;
+		for (int step = 0; step < 300 && casting; step++)
+		{
+			ClickThroughMessages();
+			ActorCard card = Enumerable.Range(1, Level.MAX_SPECIES).Select(n => Card(casting, n))
+				.FirstOrDefault(c => c.approveButton.IsInteractable() && c.state == ActorCard.ApprovalState.UNDECIDED);
+			if (!card)
+			{
+				GameRun.Do("wait 0.5");
+				continue;
+			}
+			bool has = DataManager.Instance.GetSpecies(card.speciesID).HasTrait(RoundTrait());
+			if (oneWrong && wrong == 0)
+			{
+				GameRun.Do("click " + card.name + (has ? "/declineButton" : "/approveButton"));
+				wrong++;
+				Assert.Contains("ErrorMessagePanel(Clone)", GameRun.Screen);
+				Assert.Equal(ActorCard.ApprovalState.UNDECIDED, card.state);
+				Assert.False(card.declineButton.isOn || card.approveButton.isOn);
+				ClickThroughMessages();
+			}
+			GameRun.Do("click " + card.name + (has ? "/approveButton" : "/declineButton"));
+		}
+		return wrong;
+	}
+
+	[Fact]
+	public void ALevelIsPlayedToItsEndWithOneWrongChoice()
+	{
+		ToMainMenu();
+		CastingScreen casting = StartLevel("L3");
+		Assert.True(Player.Instance.SeenGameplay);
+		Assert.Contains("[audio] Voice plays Intro_T0 at volume 1.00", Debug.history);
+
+		Assert.Equal(1, PlayToTheEnd(casting, true));
+		Assert.Contains("[audio] Voice plays Dismissal_T0 at volume 1.00", Debug.history);
+		Assert.Contains("[log] Starting round 2: Trait T3", Debug.history);
+		Assert.Contains(Debug.history, line => line.StartsWith("[log] Declined actor"));
+		Assert.Equal(2, Debug.history.Count(line => line == "[audio] revealAnswer plays revealAnswer at volume 1.00"));
+		GameRun.Do("wait 1");
+		Assert.Contains("LevelCompleteScreen(Clone)", GameRun.Screen);
+		Assert.Contains("PosterFrog(Clone)", GameRun.Screen);
+	}
+
+	[Fact]
+	public void CloseMidLevelReturnsToTheMenu()
+	{
+		ToMainMenu();
+		StartLevel("L1", "movieButtonComedy");
+		GameRun.Do("wait 1", "click closeButton", "wait 1");
+		Assert.Contains("MainMenuScreen(Clone)", GameRun.Screen);
+		Assert.DoesNotContain("CastingScreen", GameRun.Screen);
+	}
+
+	[Fact]
+	public void ActorDetailPagesThroughSummaryCloseupAndTraits()
+	{
+		ToMainMenu();
+		CastingScreen casting = StartLevel("L1");
+		GameRun.Do("wait 1");
+		string species = Card(casting, 1).speciesID;
+		GameRun.Do("click ActorCard1/infoButton");
+		Species shown = DataManager.Instance.GetSpecies(species);
+		Assert.Contains("nameField \"" + shown.Name + "\"", GameRun.Screen);
+		Assert.Contains("CardAnimationIdle" + species + "(Clone)", GameRun.Screen);
+		Assert.Equal("refused: prevButton is not interactable", GameRun.Do("click prevButton"));
+
+		GameRun.Do("click nextButton");
+		Assert.Contains("EncyclopediaPhotoCloseUp" + species + "(Clone)", GameRun.Screen);
+		for (int page = 0; page < shown.TraitIDs.Count; page++)
+		{
+			GameRun.Do("click nextButton");
+			Trait trait = DataManager.Instance.GetTrait(shown.TraitIDs[page]);
+			Assert.Contains("nameField \"" + trait.Name + "\"", GameRun.Screen);
+			string picture = trait.ID == "T0" || trait.ID == "T1" ? "EncyclopediaPhoto" + trait.ID : species + "-" + trait.ID;
+			Assert.Contains(picture + "(Clone)", GameRun.Screen);
+		}
+		Assert.Equal("refused: nextButton is not interactable", GameRun.Do("click nextButton"));
+
+		GameRun.Do("click voiceButton");
+		Assert.Contains("[audio] Voice plays Description_" + shown.TraitIDs.Last() + " at volume 1.00", Debug.history);
+		GameRun.Do("click closeButton");
+		Assert.DoesNotContain("CastingDetailPanel", GameRun.Screen);
+	}
+
+	[Fact]
+	public void TraitDetailOpensFromTheInstructionWithItsCursorWhileInputIsOn()
+	{
+		ToMainMenu();
+		CastingScreen casting = StartLevel("L2", "movieButtonAction");
+		GameRun.Do("hover instructionText");
+		Assert.Equal("RolloverCursor", Cursor.Texture.name);
+		GameRun.Do("leave instructionText");
+		Assert.Null(Cursor.Texture);
+
+		// While the next actors come in, input is off and so is the cursor
+		GameRun.Do("hover instructionText");
+		foreach (ActorCard card in new[] { Card(casting, 1), Card(casting, 2) })
+			GameRun.Do("click " + card.name + (DataManager.Instance.GetSpecies(card.speciesID).HasTrait("T3") ? "/approveButton" : "/declineButton"));
+		Assert.Null(Cursor.Texture);
+		GameRun.Do("leave instructionText", "hover instructionText");
+		Assert.Null(Cursor.Texture);
+		GameRun.Do("leave instructionText", "wait 2", "hover instructionText");
+		Assert.Equal("RolloverCursor", Cursor.Texture.name);
+
+		GameRun.Do("click instructionText");
+		Trait trait = DataManager.Instance.GetTrait("T3");
+		Assert.Contains("TraitDetailPanel(Clone) {Base Layer: On}", GameRun.Screen);
+		Assert.Contains("nameField \"" + trait.Name + "\"", GameRun.Screen);
+		Assert.Contains("EncyclopediaPhotoT3(Clone)", GameRun.Screen);
+		GameRun.Do("click voiceButton");
+		Assert.Contains("[audio] Voice plays Description_T3 at volume 1.00", Debug.history);
+		GameRun.Do("click closeButton");
+		Assert.DoesNotContain("TraitDetailPanel", GameRun.Screen);
+	}
+
+	[Fact]
+	public void LevelCompleteRecordsTheMovieAndTellsWhatWasNew()
+	{
+		ToMainMenu();
+		Level level = DataManager.Instance.GetLevel("L2");
+		ScreenManager.Instance.ShowLevelCompleteScreen(new LevelInstance(level, Player.MovieGenre.ACTION));
+		GameRun.Do("wait 1");
+		Assert.Contains("notificationField \"Lion added to roster!\"", GameRun.Screen);
+		Assert.Contains("PosterBGActionSavanna(Clone)", GameRun.Screen);
+		Assert.Contains("PosterAction-Lion(Clone)", GameRun.Screen);
+		Assert.Contains("replayButtonAction", GameRun.Screen);
+		Assert.DoesNotContain("replayButtonComedy", GameRun.Screen);
+		Assert.Contains("[audio] Music plays winAction at volume 1.00", Debug.history);
+
+		ScreenManager.Instance.ShowLevelCompleteScreen(new LevelInstance(level, Player.MovieGenre.COMEDY));
+		GameRun.Do("wait 1");
+		Assert.Contains("notificationField \"New Lion poster unlocked!\"", GameRun.Screen);
+		ScreenManager.Instance.ShowLevelCompleteScreen(new LevelInstance(level, Player.MovieGenre.COMEDY));
+		GameRun.Do("wait 1");
+		Assert.Contains("notificationField \"Well done!\"", GameRun.Screen);
+
+		GameRun.Start(keepSave: true);
+		GameRun.Do("wait 2");
+		Assert.Equal(new[] { Player.MovieGenre.COMEDY, Player.MovieGenre.ACTION }, Player.Instance.GetCompletedGenres("Lion"));
+
+		ScreenManager.Instance.ShowLevelCompleteScreen(new LevelInstance(level, Player.MovieGenre.COMEDY));
+		GameRun.Do("wait 1", "click replayButtonComedy", "wait 1");
+		Assert.Contains("CastingScreen(Clone)", GameRun.Screen);
+		Assert.NotEqual("[log] Initializing level: L2", Debug.history.Last(line => line.StartsWith("[log] Initializing")));
+		ScreenManager.Instance.ShowLevelCompleteScreen(new LevelInstance(level, Player.MovieGenre.COMEDY));
+		GameRun.Do("wait 1", "click mainMenuButton", "wait 1");
+		Assert.Contains("MainMenuScreen(Clone)", GameRun.Screen);
+	}
+
+	[Fact]
+	public void LevelEndsWhenFewerThanTwoCandidatesAreLeft()
+	{
+		ToMainMenu();
+		Level level = new Level("Short");
+		level.TargetTraitIDs.AddRange(new[] { "T0", "T3", "T2" });
+		level.CandidateSpeciesIDs.AddRange(DataManager.Instance.AllSpecies.Select(s => s.ID));
+		level.Initialize();
+		DataManager.Instance.Levels.Add(level);
+		CastingScreen casting = StartLevel("Short");
+
+		Assert.Equal(0, PlayToTheEnd(casting, false));
+		Assert.DoesNotContain("[log] Starting round 2: Trait T2", Debug.history);
+		Assert.Contains("[log] Starting round 1: Trait T3", Debug.history);
+	}
+
+	[Fact]
+	public void WrappingPageSelectorGoesRoundAndDotsFollowThePageCount()
+	{
+		ToMainMenu();
+		StartLevel("L1");
+		GameRun.Do("wait 1", "click ActorCard1/infoButton");
+		PageSelector selector = GameRun.Find<PageSelector>();
+		int pages = selector.PageCount;
+		Assert.Equal(pages, Enumerable.Range(0, selector.transform.childCount).Count(i => selector.transform.GetChild(i).name.Contains("PageElement")));
+		selector.WrapPages = true;
+		GameRun.Do("click prevButton");
+		Assert.Equal(pages - 1, selector.SelectedPageIndex);
+		Assert.Equal("selectedPageElement", selector.transform.GetChild(pages).name);
+		GameRun.Do("click nextButton");
+		Assert.Equal(0, selector.SelectedPageIndex);
+
+		selector.PageCount = 1;
+		Engine.Frame();
+		Assert.Equal(1, Enumerable.Range(0, selector.transform.childCount).Count(i => selector.transform.GetChild(i).gameObject.activeSelf && selector.transform.GetChild(i).name.Contains("PageElement")));
+		Assert.False(selector.transform.Find("nextButton").GetComponent<Button>().interactable);
+	}
+}
