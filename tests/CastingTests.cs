@@ -5,29 +5,6 @@ using Xunit;
 
 public class CastingTests
 {
-	/// <summary>A new game at the main menu, past its tutorial.</summary>
-	public static void ToMainMenu()
-	{
-		GameRun.Start();
-		GameRun.Do("wait 2", "click newGameButton", "wait 1");
-		ClickThroughMessages();
-	}
-
-	public static void ClickThroughMessages()
-	{
-		for (TutorialMessagePanel panel = GameRun.Find<TutorialMessagePanel>(); panel; panel = GameRun.Find<TutorialMessagePanel>())
-			GameRun.Do("click " + panel.name);
-	}
-
-	/// <summary>From the main menu, the level typed into the level field, past the casting tutorial.</summary>
-	public static CastingScreen StartLevel(string levelID, string genreButton = "movieButtonScary")
-	{
-		GameRun.Do("type levelField " + levelID, "click " + genreButton, "wait 1");
-		ClickThroughMessages();
-		GameRun.Do("wait 1");
-		return GameRun.Find<CastingScreen>();
-	}
-
 	static ActorCard Card(CastingScreen casting, int number)
 	{
 		return casting.transform.Find("ActorCard" + number).GetComponent<ActorCard>();
@@ -47,7 +24,7 @@ public class CastingTests
 		int wrong = 0;
 		for (int step = 0; step < 300 && casting; step++)
 		{
-			ClickThroughMessages();
+			GameRun.ClickThroughMessages();
 			ActorCard card = Enumerable.Range(1, Level.MAX_SPECIES).Select(n => Card(casting, n))
 				.FirstOrDefault(c => c.approveButton.IsInteractable() && c.state == ActorCard.ApprovalState.UNDECIDED);
 			if (!card)
@@ -63,7 +40,7 @@ public class CastingTests
 				Assert.Contains("ErrorMessagePanel(Clone)", GameRun.Screen);
 				Assert.Equal(ActorCard.ApprovalState.UNDECIDED, card.state);
 				Assert.False(card.declineButton.isOn || card.approveButton.isOn);
-				ClickThroughMessages();
+				GameRun.ClickThroughMessages();
 			}
 			GameRun.Do("click " + card.name + (has ? "/approveButton" : "/declineButton"));
 		}
@@ -73,8 +50,8 @@ public class CastingTests
 	[Fact]
 	public void ALevelIsPlayedToItsEndWithOneWrongChoice()
 	{
-		ToMainMenu();
-		CastingScreen casting = StartLevel("L3");
+		GameRun.ToMainMenu();
+		CastingScreen casting = GameRun.StartLevel("L3");
 		Assert.True(Player.Instance.SeenGameplay);
 		Assert.Contains("[audio] Voice plays Intro_T0 at volume 1.00", Debug.history);
 
@@ -91,8 +68,8 @@ public class CastingTests
 	[Fact]
 	public void CloseMidLevelReturnsToTheMenu()
 	{
-		ToMainMenu();
-		StartLevel("L1", "movieButtonComedy");
+		GameRun.ToMainMenu();
+		GameRun.StartLevel("L1", "movieButtonComedy");
 		GameRun.Do("wait 1", "click closeButton", "wait 1");
 		Assert.Contains("MainMenuScreen(Clone)", GameRun.Screen);
 		Assert.DoesNotContain("CastingScreen", GameRun.Screen);
@@ -101,8 +78,8 @@ public class CastingTests
 	[Fact]
 	public void ActorDetailPagesThroughSummaryCloseupAndTraits()
 	{
-		ToMainMenu();
-		CastingScreen casting = StartLevel("L1");
+		GameRun.ToMainMenu();
+		CastingScreen casting = GameRun.StartLevel("L1");
 		GameRun.Do("wait 1");
 		string species = Card(casting, 1).speciesID;
 		GameRun.Do("click ActorCard1/infoButton");
@@ -132,8 +109,8 @@ public class CastingTests
 	[Fact]
 	public void TraitDetailOpensFromTheInstructionWithItsCursorWhileInputIsOn()
 	{
-		ToMainMenu();
-		CastingScreen casting = StartLevel("L2", "movieButtonAction");
+		GameRun.ToMainMenu();
+		CastingScreen casting = GameRun.StartLevel("L2", "movieButtonAction");
 		GameRun.Do("hover instructionText");
 		Assert.Equal("RolloverCursor", Cursor.Texture.name);
 		GameRun.Do("leave instructionText");
@@ -163,7 +140,7 @@ public class CastingTests
 	[Fact]
 	public void LevelCompleteRecordsTheMovieAndTellsWhatWasNew()
 	{
-		ToMainMenu();
+		GameRun.ToMainMenu();
 		Level level = DataManager.Instance.GetLevel("L2");
 		ScreenManager.Instance.ShowLevelCompleteScreen(new LevelInstance(level, Player.MovieGenre.ACTION));
 		GameRun.Do("wait 1");
@@ -197,13 +174,13 @@ public class CastingTests
 	[Fact]
 	public void LevelEndsWhenFewerThanTwoCandidatesAreLeft()
 	{
-		ToMainMenu();
+		GameRun.ToMainMenu();
 		Level level = new Level("Short");
 		level.TargetTraitIDs.AddRange(new[] { "T0", "T3", "T2" });
 		level.CandidateSpeciesIDs.AddRange(DataManager.Instance.AllSpecies.Select(s => s.ID));
 		level.Initialize();
 		DataManager.Instance.Levels.Add(level);
-		CastingScreen casting = StartLevel("Short");
+		CastingScreen casting = GameRun.StartLevel("Short");
 
 		Assert.Equal(0, PlayToTheEnd(casting, false));
 		Assert.DoesNotContain("[log] Starting round 2: Trait T2", Debug.history);
@@ -213,8 +190,8 @@ public class CastingTests
 	[Fact]
 	public void WrappingPageSelectorGoesRoundAndDotsFollowThePageCount()
 	{
-		ToMainMenu();
-		StartLevel("L1");
+		GameRun.ToMainMenu();
+		GameRun.StartLevel("L1");
 		GameRun.Do("wait 1", "click ActorCard1/infoButton");
 		PageSelector selector = GameRun.Find<PageSelector>();
 		int pages = selector.PageCount;

@@ -59,4 +59,39 @@ static class GameRun
 		}
 		return null;
 	}
+
+	/// <summary>A new game at the main menu, past its tutorial.</summary>
+	public static void ToMainMenu()
+	{
+		Start();
+		Do("wait 2", "click newGameButton", "wait 1");
+		ClickThroughMessages();
+	}
+
+	public static void ClickThroughMessages()
+	{
+		for (TutorialMessagePanel panel = Find<TutorialMessagePanel>(); panel; panel = Find<TutorialMessagePanel>())
+			Do("click " + panel.name);
+	}
+
+	/// <summary>From the main menu, the level typed into the level field, past the casting tutorial.</summary>
+	public static CastingScreen StartLevel(string levelID, string genreButton = "movieButtonScary")
+	{
+		Do("type levelField " + levelID, "click " + genreButton, "wait 1");
+		ClickThroughMessages();
+		Do("wait 1");
+		return Find<CastingScreen>();
+	}
+
+	/// <summary>At the main menu of a saved game whose progress the action sets.</summary>
+	public static void ToMainMenuWith(System.Action<Player> progress)
+	{
+		Start();
+		Do("wait 2");
+		Player.Instance.SeenMainMenu = true;
+		progress(Player.Instance);
+		Player.Instance.Save();
+		Start(keepSave: true);
+		Do("wait 2", "click continueButton", "wait 1");
+	}
 }
