@@ -158,7 +158,8 @@ namespace UnityEngine.EventSystems
         {
             StringBuilder text = new StringBuilder();
             text.AppendFormat(CultureInfo.InvariantCulture, "--- screen at {0:F2} s; cursor {1}{2} ---\n", Time.time,
-                Cursor.visible ? "shown" : "hidden", Cursor.Texture ? " (" + Cursor.Texture.name + ")" : "");
+                Cursor.visible ? "shown" : "hidden", Cursor.Texture ? " (" + (Cursor.Texture.name.Length > 0 ? Cursor.Texture.name
+                : Cursor.Texture.width + "x" + Cursor.Texture.height + " texture") + ")" : "");
             List<string> playing = Engine.RootObjects.SelectMany(Engine.Subtree).SelectMany(g => g.GetComponents<AudioSource>())
                 .Where(a => a.isActiveAndEnabled && a.isPlaying)
                 .Select(a => string.Format(CultureInfo.InvariantCulture, "{0}: {1} at {2:F2}{3}", a.name, a.clip.name, a.volume, a.loop ? ", looping" : "")).ToList();

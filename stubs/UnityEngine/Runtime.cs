@@ -310,14 +310,9 @@ namespace UnityEngine
 
     public static class LayerMask
     {
-        static readonly string[] builtin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
-        /// <summary>Built-in layers, then the user layers of ProjectSettings/TagManager.asset; -1 if none has the name.</summary>
+        /// <summary>The index of the layer in ProjectSettings/TagManager.asset; -1 if none has the name.</summary>
         public static int NameToLayer(string layerName)
         {
-            int index = Array.IndexOf(builtin, layerName);
-            if (index >= 0)
-                return index;
             string file = Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "TagManager.asset");
             if (!File.Exists(file))
                 return -1;
