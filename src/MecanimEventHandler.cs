@@ -32,24 +32,28 @@ public class MecanimEventHandler : MonoBehaviour
             animator = GetComponent<Animator>();
     }
 
+    /// <summary>
+    /// Calls the action each time the named state becomes current on the layer.
+    /// </summary>
     public void RegisterOnStateBegin(System.Action callback, string stateName, string layerName = DEFAULT_LAYER_NAME)
     {
         Actions(onStateBegin, layerName, stateName).Add(callback);
     }
 
+    /// <summary>
+    /// Stops calling an action registered with <see cref="RegisterOnStateBegin"/>.
+    /// </summary>
     public void UnRegisterOnStateBegin(System.Action callback, string stateName, string layerName = DEFAULT_LAYER_NAME)
     {
         Actions(onStateBegin, layerName, stateName).Remove(callback);
     }
 
+    /// <summary>
+    /// Calls the action each time the named state stops being current on the layer.
+    /// </summary>
     public void RegisterOnStateEnd(System.Action callback, string stateName, string layerName = DEFAULT_LAYER_NAME)
     {
         Actions(onStateEnd, layerName, stateName).Add(callback);
-    }
-
-    public void UnRegisterOnStateEnd(System.Action callback, string stateName, string layerName = DEFAULT_LAYER_NAME)
-    {
-        Actions(onStateEnd, layerName, stateName).Remove(callback);
     }
 
     private static List<System.Action> Actions(Dictionary<string, Dictionary<int, List<System.Action>>> table, string layerName, string stateName)

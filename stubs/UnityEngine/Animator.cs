@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorConditionMode { If, IfNot, Equals, NotEqual, Greater, Less }
+    public enum AnimatorConditionMode { If, IfNot, Equals }
 
     [Serializable]
     public class AnimatorCondition
@@ -31,10 +31,7 @@ namespace UnityEngine
             {
                 case AnimatorConditionMode.If: return v != 0;
                 case AnimatorConditionMode.IfNot: return v == 0;
-                case AnimatorConditionMode.Equals: return v == threshold;
-                case AnimatorConditionMode.NotEqual: return v != threshold;
-                case AnimatorConditionMode.Greater: return v > threshold;
-                default: return v < threshold;
+                default: return v == threshold;
             }
         }
     }
@@ -151,7 +148,6 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { parameters[name] = value ? 1 : 0; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out float v) && v != 0; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
         /// <summary>A trigger stays set until a transition that tests it is taken.</summary>
         public void SetTrigger(string name)
@@ -160,7 +156,6 @@ namespace UnityEngine
             parameters[name] = 1;
         }
 
-        public void ResetTrigger(string name) { parameters[name] = 0; }
 
         public int GetLayerIndex(string layerName) { return layers.FindIndex(l => l.name == layerName); }
 
@@ -170,8 +165,6 @@ namespace UnityEngine
             weights[layerIndex] = weight;
             ApplyShown();
         }
-
-        public float GetLayerWeight(int layerIndex) { EnsureLayers(); return weights[layerIndex]; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -248,7 +241,7 @@ namespace UnityEngine
                     pair.Key.SetActive(pair.Value);
         }
 
-        public string Describe()
+        internal string Describe()
         {
             EnsureLayers();
             return string.Join(", ", layers.Select((l, i) => l.name + ": " + (current[i]?.name ?? "-") + (i > 0 ? " (weight " + weights[i] + ")" : "")));

@@ -17,13 +17,9 @@ namespace UnityEngine
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
 
-    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
-
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
-        public RuntimeInitializeOnLoadMethodAttribute() { }
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
     }
 
     public class UnityException : Exception
@@ -63,11 +59,6 @@ namespace UnityEngine
                 throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is GameObject go)
                 return Cloner.CloneHierarchy(go);
-            if (original is Component c)
-            {
-                GameObject copy = Cloner.CloneHierarchy(c.gameObject);
-                return copy.components[c.gameObject.components.IndexOf(c)];
-            }
             Object shallow = (Object)original.MemberwiseClone();
             shallow.name = original.name + "(Clone)";
             return shallow;
@@ -83,9 +74,7 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] components) : this(name, false, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
@@ -180,10 +169,8 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
     }
@@ -321,30 +308,16 @@ namespace UnityEngine
                     c.done = true;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.done = true;
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Engine.coroutines)
-                if (ReferenceEquals(c.owner, this))
-                    c.done = true;
-        }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
 
         [SerializeField] public Vector3 localPosition;
-        [SerializeField] public Vector3 localScale = Vector3.one;
 
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
-        public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
         public int childCount { get { return m_Children.Count; } }
         public Vector3 position
         {
@@ -376,8 +349,6 @@ namespace UnityEngine
         }
 
         List<Transform> Siblings { get { return m_Parent != null ? m_Parent.m_Children : null; } }
-
-        public int GetSiblingIndex() { return Siblings == null ? 0 : Siblings.IndexOf(this); }
 
         public void SetSiblingIndex(int index)
         {
@@ -413,8 +384,6 @@ namespace UnityEngine
 
         [Obsolete("FindChild has been deprecated. Use Find instead")]
         public Transform FindChild(string path) { return Find(path); }
-
-        public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
     }
 
     public class RectTransform : Transform

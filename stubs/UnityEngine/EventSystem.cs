@@ -117,22 +117,31 @@ namespace UnityEngine.EventSystems
             return "nothing at " + path + " takes that";
         }
 
+        /// <summary>The interactable control of the type at PATH, or null with what the player says of it.</summary>
+        static T Control<T>(string path, string kind, out string said) where T : Selectable
+        {
+            GameObject target = Resolve(path, out said);
+            T control = target == null ? null : target.GetComponent<T>();
+            if (target != null && !control)
+                said = path + " is not " + kind;
+            else if (control && !control.IsInteractable())
+            {
+                said = "refused: " + path + " is not interactable";
+                control = null;
+            }
+            return control;
+        }
+
         static string Drag(string args)
         {
             int space = args.LastIndexOf(' ');
             if (space < 0 || !float.TryParse(args.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
                 return "drag needs PATH VALUE";
-            string path = args.Substring(0, space);
-            GameObject target = Resolve(path, out string refusal);
-            if (target == null)
-                return refusal;
-            Slider slider = target.GetComponent<Slider>();
+            Slider slider = Control<Slider>(args.Substring(0, space), "a slider", out string said);
             if (!slider)
-                return path + " is not a slider";
-            if (!slider.IsInteractable())
-                return "refused: " + path + " is not interactable";
+                return said;
             slider.value = value;
-            foreach (IEndDragHandler handler in Handlers<IEndDragHandler>(target))
+            foreach (IEndDragHandler handler in Handlers<IEndDragHandler>(slider.gameObject))
                 handler.OnEndDrag(new PointerEventData());
             return "";
         }
@@ -140,15 +149,9 @@ namespace UnityEngine.EventSystems
         static string Type(string args)
         {
             int space = args.IndexOf(' ');
-            string path = space < 0 ? args : args.Substring(0, space);
-            GameObject target = Resolve(path, out string refusal);
-            if (target == null)
-                return refusal;
-            InputField field = target.GetComponent<InputField>();
+            InputField field = Control<InputField>(space < 0 ? args : args.Substring(0, space), "an input field", out string said);
             if (!field)
-                return path + " is not an input field";
-            if (!field.IsInteractable())
-                return "refused: " + path + " is not interactable";
+                return said;
             field.text = space < 0 ? "" : args.Substring(space + 1);
             return "";
         }

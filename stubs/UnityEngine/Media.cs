@@ -63,7 +63,7 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = true;
-            Debug.Log("Particles playing: " + name);
+            Debug.Write("particles", name + " plays");
         }
     }
 

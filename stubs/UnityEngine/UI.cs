@@ -33,8 +33,6 @@ namespace UnityEngine.Events
         /// <summary>Removes the listeners added from script; persistent ones stay.</summary>
         public void RemoveAllListeners() { m_Runtime.Clear(); }
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-
         protected void InvokeAll(object[] args)
         {
             foreach (PersistentCall call in m_PersistentCalls.ToList())
@@ -72,7 +70,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { m_Runtime.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Runtime.Remove(call); }
         public void Invoke() { InvokeAll(new object[0]); }
     }
 
@@ -80,7 +77,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { m_Runtime.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Runtime.Remove(call); }
         public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }); }
     }
 }
@@ -165,7 +161,6 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public bool interactable = true;
-        public float alpha = 1;
     }
 }
 
@@ -178,7 +173,6 @@ namespace UnityEngine.UI
         internal static readonly Color defaultColor = new Color(50f / 255, 50f / 255, 50f / 255);
 
         public Color color = defaultColor;
-        public Font font;
 
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
@@ -252,17 +246,15 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] float m_Value;
-        public float minValue = 0;
-        public float maxValue = 1;
         public SliderEvent onValueChanged = new SliderEvent();
 
-        /// <summary>Clamped to the range; raises onValueChanged only when the value changes.</summary>
+        /// <summary>Clamped to 0..1; raises onValueChanged only when the value changes.</summary>
         public float value
         {
             get { return m_Value; }
             set
             {
-                float clamped = Math.Clamp(value, minValue, maxValue);
+                float clamped = Math.Clamp(value, 0f, 1f);
                 if (m_Value == clamped)
                     return;
                 m_Value = clamped;
