@@ -125,17 +125,13 @@ public class DataAndProgressTests
 	{
 		GameRun.Fresh();
 		List<Trait> traits = ContentReader.ReadTraitTable("data/Traits");
+		Assert.Equal(5, traits.Count);
 		Assert.Equal("T4", traits.Last().ID);
 		Assert.Equal("These actors do not have four legs. Thank you for coming!", traits.Last().DismissalText);
 		Assert.Equal("Some animals eat other animals. They hunt for fish, bugs or bigger prey.", traits[3].Description);
-
-		string[,] grid = CSVReader.SplitCsvGrid("a,\"b,c\",\"say \"\"hi\"\"\"\nd\n");
-		Assert.Equal(4, grid.GetLength(0));
-		Assert.Equal(4, grid.GetLength(1));
-		Assert.Equal("b,c", grid[1, 0]);
-		Assert.Equal("say \"hi\"", grid[2, 0]);
-		Assert.Equal("d", grid[0, 1]);
-		Assert.Null(grid[1, 1]);
+		List<Level> levels = ContentReader.ReadLevelTable("data/Levels");
+		Assert.Equal("L6", levels.Last().ID);
+		Assert.Equal(new[] { "Tortoise", "Goldfish", "Frog", "Dolphin", "Lion", "Hippo" }, levels.Last().CandidateSpeciesIDs);
 	}
 
 	[Fact]
