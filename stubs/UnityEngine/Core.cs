@@ -53,15 +53,12 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
+        /// <summary>Copies a game object's whole hierarchy as a new, awake root.</summary>
         public static Object Instantiate(Object original)
         {
             if (original is null)
                 throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject go)
-                return Cloner.CloneHierarchy(go);
-            Object shallow = (Object)original.MemberwiseClone();
-            shallow.name = original.name + "(Clone)";
-            return shallow;
+            return Cloner.CloneHierarchy((GameObject)original);
         }
     }
 
