@@ -49,9 +49,9 @@ public class StartAndMenuTests
 		Assert.Contains("MainMenuScreen(Clone)", GameRun.Screen);
 
 		StartWithProgress();
-		GameRun.Do("click continueButton");
+		GameRun.Do("click continueButton", "wait 1");
 		Assert.Contains("MainMenuScreen(Clone)", GameRun.Screen);
-		GameRun.Do("click exitButton", "click creditsButton");
+		GameRun.Do("click exitButton", "click creditsButton", "wait 1");
 		Assert.Contains("CreditsScreen(Clone)", GameRun.Screen);
 
 		GameRun.Do("click closeButton", "wait 1", "click settingsButton");
@@ -67,13 +67,14 @@ public class StartAndMenuTests
 	public void TransitionRunsItsActionAtBlackAndRefusesClicksMeanwhile()
 	{
 		GameRun.Start();
-		GameRun.Do("wait 2");
-		int ran = 0;
-		ScreenManager.Instance.DoGenericTransition(() => ran++);
+		GameRun.Do("wait 2", "click creditsButton");
+		Assert.Contains("CreditsScreen(Clone)", GameRun.Screen);
+		Assert.Contains("TransitionOverlay {Base Layer: ToOff}", GameRun.Screen);
 		Assert.Equal("refused: settingsButton is covered by TransitionOverlay", GameRun.Do("click settingsButton"));
-		Assert.Equal(1, ran);
 		Assert.DoesNotContain("TransitionOverlay", GameRun.Screen);
+		Assert.DoesNotContain("SettingsPanel", GameRun.Screen);
 		Assert.Equal("", GameRun.Do("click settingsButton"));
+		Assert.Contains("SettingsPanel(Clone)", GameRun.Screen);
 	}
 
 	[Fact]
