@@ -78,13 +78,15 @@ namespace UnityEngine
                 request.isDone = true;
             requests.Clear();
 
-            foreach (Behaviour b in Behaviours())
+            // Behaviours that appear during Start are not started yet, so one list serves both
+            List<Behaviour> behaviours = Behaviours();
+            foreach (Behaviour b in behaviours)
                 if (!b.m_Started && b.m_Awoken && b.isActiveAndEnabled && !b.m_Destroyed)
                 {
                     b.m_Started = true;
                     Send(b, "Start");
                 }
-            foreach (Behaviour b in Behaviours())
+            foreach (Behaviour b in behaviours)
                 if (b.m_Started && b.isActiveAndEnabled && !b.m_Destroyed)
                     Send(b, "Update");
 
