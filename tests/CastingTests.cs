@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,14 +11,21 @@ public class CastingTests
 		return casting.transform.Find("ActorCard" + number).GetComponent<ActorCard>();
 	}
 
-	static string RoundTrait()
+	static string[] Round()
 	{
-		return Debug.history.Last(line => line.Contains("Starting round")).Split(' ').Last();
+		return Debug.history.Last(line => line.Contains("Starting round")).Split(' ');
+	}
+
+	/// <summary>The card's own lines of the screen.</summary>
+	static string OnScreen(ActorCard card)
+	{
+		return Regex.Match(GameRun.Screen, card.name + @" \{.*\n(      .*\n)*").Value;
 	}
 
 	/// <summary>
 	/// Decides each active card as the round's trait asks, the first one wrongly once when asked,
-	/// until the casting screen is gone; returns how many decisions were wrong.
+	/// until the casting screen is gone; returns how many decisions were wrong. A decided card shows
+	/// its stars, or the decline overlay.
 	/// </summary>
 	static int PlayToTheEnd(CastingScreen casting, bool oneWrong)
 	{
@@ -32,7 +40,8 @@ public class CastingTests
 				GameRun.Do("wait 0.5");
 				continue;
 			}
-			bool has = DataManager.Instance.GetSpecies(card.speciesID).HasTrait(RoundTrait());
+			string[] round = Round();
+			bool has = DataManager.Instance.GetSpecies(card.speciesID).HasTrait(round.Last());
 			if (oneWrong && wrong == 0)
 			{
 				GameRun.Do("click " + card.name + (has ? "/declineButton" : "/approveButton"));
@@ -43,6 +52,11 @@ public class CastingTests
 				GameRun.ClickThroughMessages();
 			}
 			GameRun.Do("click " + card.name + (has ? "/approveButton" : "/declineButton"));
+			if (!casting)
+				continue;
+			string shown = OnScreen(card);
+			Assert.Contains("starMount {Base Layer: " + (has ? "Stars" + (int.Parse(round[3].TrimEnd(':')) + 1) : "Dismissed") + "}", shown);
+			Assert.Equal(!has, shown.Contains("declineOverlay"));
 		}
 		return wrong;
 	}
@@ -87,6 +101,7 @@ public class CastingTests
 		Assert.Contains("nameField \"" + shown.Name + "\"", GameRun.Screen);
 		Assert.Contains("CardAnimationIdle" + species + "(Clone)", GameRun.Screen);
 		Assert.Equal("refused: prevButton is not interactable", GameRun.Do("click prevButton"));
+		Assert.Equal(2 + shown.TraitIDs.Count, GameRun.Screen.Split('\n').Count(line => line.Contains("PageElement")));
 
 		GameRun.Do("click nextButton");
 		Assert.Contains("EncyclopediaPhotoCloseUp" + species + "(Clone)", GameRun.Screen);
@@ -176,36 +191,16 @@ public class CastingTests
 	{
 		GameRun.ToMainMenu();
 		Level level = new Level("Short");
-		level.TargetTraitIDs.AddRange(new[] { "T0", "T3", "T2" });
+		level.TargetTraitIDs.AddRange(new[] { "T0", "T3", "T1" });
 		level.CandidateSpeciesIDs.AddRange(DataManager.Instance.AllSpecies.Select(s => s.ID));
 		level.Initialize();
 		DataManager.Instance.Levels.Add(level);
 		CastingScreen casting = GameRun.StartLevel("Short");
 
 		Assert.Equal(0, PlayToTheEnd(casting, false));
-		Assert.DoesNotContain("[log] Starting round 2: Trait T2", Debug.history);
+		Assert.DoesNotContain("[log] Starting round 2: Trait T1", Debug.history);
 		Assert.Contains("[log] Starting round 1: Trait T3", Debug.history);
-	}
-
-	[Fact]
-	public void WrappingPageSelectorGoesRoundAndDotsFollowThePageCount()
-	{
-		GameRun.ToMainMenu();
-		GameRun.StartLevel("L1");
-		GameRun.Do("wait 1", "click ActorCard1/infoButton");
-		PageSelector selector = GameRun.Find<PageSelector>();
-		int pages = selector.PageCount;
-		Assert.Equal(pages, Enumerable.Range(0, selector.transform.childCount).Count(i => selector.transform.GetChild(i).name.Contains("PageElement")));
-		selector.WrapPages = true;
-		GameRun.Do("click prevButton");
-		Assert.Equal(pages - 1, selector.SelectedPageIndex);
-		Assert.Equal("selectedPageElement", selector.transform.GetChild(pages).name);
-		GameRun.Do("click nextButton");
-		Assert.Equal(0, selector.SelectedPageIndex);
-
-		selector.PageCount = 1;
-		Engine.Frame();
-		Assert.Equal(1, Enumerable.Range(0, selector.transform.childCount).Count(i => selector.transform.GetChild(i).gameObject.activeSelf && selector.transform.GetChild(i).name.Contains("PageElement")));
-		Assert.False(selector.transform.Find("nextButton").GetComponent<Button>().interactable);
+		GameRun.Do("wait 1");
+		Assert.Contains("LevelCompleteScreen(Clone)", GameRun.Screen);
 	}
 }

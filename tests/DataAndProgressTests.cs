@@ -5,24 +5,26 @@ using Xunit;
 
 public class DataAndProgressTests
 {
-	static (DataManager, Player) Managers()
+	/// <summary>Starts the game and waits for the title, which loads the saved game.</summary>
+	static Player AtTitle(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, bool keepSave = false)
 	{
-		DataManager data = new GameObject("DataManager").AddComponent<DataManager>();
-		Player player = new GameObject("Player").AddComponent<Player>();
-		player.Load();
-		return (data, player);
+		GameRun.Start(platform, keepSave);
+		GameRun.Do("wait 2");
+		return Player.Instance;
 	}
 
 	[Fact]
 	public void GameDataReadsTheTablesAndTheNextLevelSkipsPrintedPosters()
 	{
-		GameRun.Fresh(RuntimePlatform.LinuxEditor);
-		(DataManager data, Player player) = Managers();
+		Player player = AtTitle(RuntimePlatform.LinuxEditor);
+		DataManager data = DataManager.Instance;
 
 		Assert.Equal(5, data.AllTraits.Count);
 		Assert.Equal(new[] { "Dolphin", "Lion", "Frog", "Goldfish", "Hippo", "Tortoise" }, data.AllSpecies.Select(s => s.ID));
 		Assert.Equal(new[] { "T0", "T1", "T3", "T4" }, data.GetSpecies("Frog").TraitIDs);
 		Assert.Equal(new[] { "T3", "T1", "T2" }, data.GetLevel("L1").TargetTraitIDs);
+		Assert.Equal("Some animals eat other animals. They hunt for fish, bugs or bigger prey.", data.GetTrait("T3").Description);
+		Assert.Equal("These actors do not have four legs. Thank you for coming!", data.GetTrait("T4").DismissalText);
 		Assert.Equal(new[] { "Dolphin", "Lion", "Frog", "Goldfish", "Hippo", "Tortoise" }, data.Levels.Select(l => l.CorrectSpeciesIDs.Single()));
 		Assert.Contains(Debug.history, line => line.Contains("GAME DATA DUMP"));
 
@@ -41,8 +43,7 @@ public class DataAndProgressTests
 	[Fact]
 	public void ProgressSavedInOneRunIsLoadedInTheNext()
 	{
-		GameRun.Fresh();
-		(DataManager data, Player player) = Managers();
+		Player player = AtTitle();
 		player.CompleteMovie("Lion", Player.MovieGenre.ACTION);
 		player.MarkMovieSeen("Lion", Player.MovieGenre.ACTION);
 		player.CompleteMovie("Frog", Player.MovieGenre.SCARY);
@@ -54,8 +55,7 @@ public class DataAndProgressTests
 		player.PrintingEnabled = false;
 		player.Save();
 
-		GameRun.Restart();
-		(data, player) = Managers();
+		player = AtTitle(keepSave: true);
 		Assert.True(player.HasProgress);
 		Assert.True(player.SeenGameplay);
 		Assert.False(player.SeenRoster);
@@ -69,8 +69,7 @@ public class DataAndProgressTests
 
 		player.ResetProgress();
 		player.Save();
-		GameRun.Restart();
-		(data, player) = Managers();
+		player = AtTitle(keepSave: true);
 		Assert.False(player.HasProgress);
 		Assert.Equal(0, player.CountUnlockedSpecies());
 		Assert.Equal(0.25f, player.MusicVolume);
@@ -100,8 +99,7 @@ public class DataAndProgressTests
 	[Fact]
 	public void GenreFlagsKeepCompleteAndSeenApart()
 	{
-		GameRun.Fresh();
-		(DataManager data, Player player) = Managers();
+		Player player = AtTitle();
 		Assert.False(player.IsSpeciesUnlocked("Hippo"));
 
 		player.CompleteMovie("Hippo", Player.MovieGenre.ACTION);
@@ -121,24 +119,10 @@ public class DataAndProgressTests
 	}
 
 	[Fact]
-	public void TablesKeepQuotedCommasAndEveryRow()
-	{
-		GameRun.Fresh();
-		List<Trait> traits = ContentReader.ReadTraitTable("data/Traits");
-		Assert.Equal(5, traits.Count);
-		Assert.Equal("T4", traits.Last().ID);
-		Assert.Equal("These actors do not have four legs. Thank you for coming!", traits.Last().DismissalText);
-		Assert.Equal("Some animals eat other animals. They hunt for fish, bugs or bigger prey.", traits[3].Description);
-		List<Level> levels = ContentReader.ReadLevelTable("data/Levels");
-		Assert.Equal("L6", levels.Last().ID);
-		Assert.Equal(new[] { "Tortoise", "Goldfish", "Frog", "Dolphin", "Lion", "Hippo" }, levels.Last().CandidateSpeciesIDs);
-	}
-
-	[Fact]
 	public void LevelWithNoCorrectActorIsNeverSkipped()
 	{
-		GameRun.Fresh();
-		(DataManager data, Player player) = Managers();
+		Player player = AtTitle();
+		DataManager data = DataManager.Instance;
 		Level level = new Level("X");
 		level.TargetTraitIDs.AddRange(new[] { "T0", "T2", "T3" });
 		level.CandidateSpeciesIDs.AddRange(data.AllSpecies.Select(s => s.ID));

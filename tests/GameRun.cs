@@ -84,14 +84,14 @@ static class GameRun
 	}
 
 	/// <summary>At the main menu of a saved game whose progress the action sets.</summary>
-	public static void ToMainMenuWith(System.Action<Player> progress)
+	public static void ToMainMenuWith(System.Action<Player> progress, RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
 	{
 		Start();
 		Do("wait 2");
 		Player.Instance.SeenMainMenu = true;
 		progress(Player.Instance);
 		Player.Instance.Save();
-		Start(keepSave: true);
+		Start(platform, keepSave: true);
 		Do("wait 2", "click continueButton", "wait 1");
 	}
 }

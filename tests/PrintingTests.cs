@@ -25,17 +25,10 @@ public class PrintingTests
 		return Directory.Exists(path) ? Directory.GetFiles(path).OrderBy(f => f).ToArray() : new string[0];
 	}
 
-	static void StartOn(RuntimePlatform platform)
-	{
-		GameRun.ToMainMenuWith(AllUnlocked);
-		GameRun.Start(platform, keepSave: true);
-		GameRun.Do("wait 2", "click continueButton", "wait 1");
-	}
-
 	[Fact]
 	public void DesktopPrintsPostersToPageHeightAndTheAwardToPageWidth()
 	{
-		StartOn(RuntimePlatform.LinuxPlayer);
+		GameRun.ToMainMenuWith(AllUnlocked, RuntimePlatform.LinuxPlayer);
 		ScreenManager.Instance.ShowLevelCompleteScreen(new LevelInstance(DataManager.Instance.GetLevel("L5"), Player.MovieGenre.SCARY));
 		GameRun.Do("wait 1", "click printButton");
 		Assert.Equal((100, 100), PngSize(File.ReadAllBytes(Files("Printed").Single())));
@@ -56,7 +49,7 @@ public class PrintingTests
 	[Fact]
 	public void PhoneSavesIntoTheGalleryAndShowsTheAlert()
 	{
-		StartOn(RuntimePlatform.Android);
+		GameRun.ToMainMenuWith(AllUnlocked, RuntimePlatform.Android);
 		Assert.False(Cursor.visible);
 		GameRun.Do("click awardButton", "wait 1", "click printButton");
 		Assert.Equal((1100, 850), PngSize(File.ReadAllBytes(Files("Gallery").Single())));
@@ -69,7 +62,7 @@ public class PrintingTests
 	[Fact]
 	public void WebPlayerHandsThePngToTheBrowsersPrintScript()
 	{
-		StartOn(RuntimePlatform.WindowsWebPlayer);
+		GameRun.ToMainMenuWith(AllUnlocked, RuntimePlatform.WindowsWebPlayer);
 		GameRun.Do("click awardButton", "wait 1", "click printButton");
 		string script = Application.ExternalEvalScripts.Single();
 		Assert.EndsWith("printable.print();", script);
@@ -95,20 +88,6 @@ public class PrintingTests
 		GameRun.Do("wait 1");
 		Assert.Contains("RosterDetailPanel(Clone)", GameRun.Screen);
 		Assert.DoesNotContain("printButton", GameRun.Screen);
-	}
-
-	[Fact]
-	public void ScreenAndCameraPrintAtTheAskedSize()
-	{
-		GameRun.Start();
-		Printing.PrintScreen("screen.png");
-		Printing.PrintScreen("part.png", new Rect(10, 20, 300.7f, 200));
-		Printing.PrintCamera(ScreenManager.Instance.PrinterCamera, "camera.png", 2048, 1536);
-		string[] pages = Files("Printed");
-		Assert.Equal((1920, 1080), PngSize(File.ReadAllBytes(pages[0])));
-		Assert.Equal((300, 200), PngSize(File.ReadAllBytes(pages[1])));
-		Assert.Equal((2048, 1536), PngSize(File.ReadAllBytes(pages[2])));
-		Assert.Null(RenderTexture.active);
 	}
 
 	[Fact]

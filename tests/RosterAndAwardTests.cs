@@ -76,6 +76,7 @@ public class RosterAndAwardTests
 		GameRun.Do("click rosterButton", "wait 1");
 		GameRun.ClickThroughMessages();
 		GameRun.Do("click Hippo/unlockedButton");
+		Assert.Single(GameRun.Screen.Split('\n'), line => line.Contains("PageElement"));
 		Assert.False(Interactable("previousButton"));
 		Assert.False(Interactable("nextButton"));
 	}

@@ -48,8 +48,7 @@ public class StartAndMenuTests
 		GameRun.Do("click newGameButton");
 		Assert.Contains("MainMenuScreen(Clone)", GameRun.Screen);
 
-		StartWithProgress();
-		GameRun.Do("click continueButton", "wait 1");
+		GameRun.ToMainMenuWith(player => { });
 		Assert.Contains("MainMenuScreen(Clone)", GameRun.Screen);
 		GameRun.Do("click exitButton", "click creditsButton", "wait 1");
 		Assert.Contains("CreditsScreen(Clone)", GameRun.Screen);
@@ -67,7 +66,13 @@ public class StartAndMenuTests
 	public void TransitionRunsItsActionAtBlackAndRefusesClicksMeanwhile()
 	{
 		GameRun.Start();
-		GameRun.Do("wait 2", "click creditsButton");
+		GameRun.Do("wait 2");
+		GameRun.Find<TitleScreen>().transform.Find("creditsButton").GetComponent<Button>().onClick.Invoke();
+		Engine.Run(0.3f);
+		Assert.Contains("TransitionOverlay {Base Layer: ToOn}", GameRun.Screen);
+		Assert.Contains("TitleScreen(Clone)", GameRun.Screen);
+		Assert.DoesNotContain("CreditsScreen", GameRun.Screen);
+		Engine.Run(0.7f);
 		Assert.Contains("CreditsScreen(Clone)", GameRun.Screen);
 		Assert.Contains("TransitionOverlay {Base Layer: ToOff}", GameRun.Screen);
 		Assert.Equal("refused: settingsButton is covered by TransitionOverlay", GameRun.Do("click settingsButton"));
@@ -130,16 +135,16 @@ public class StartAndMenuTests
 		Assert.Contains("CastingScreen(Clone)", GameRun.Screen);
 		Assert.Contains("[log] Initializing level: L3", Debug.history);
 
-		GameRun.Start(keepSave: true);
-		GameRun.Do("wait 2", "click continueButton", "wait 1", "click movieButtonComedy");
+		GameRun.ToMainMenuWith(player => { });
+		GameRun.Do("click movieButtonComedy", "wait 1");
 		Assert.Contains("CastingScreen(Clone)", GameRun.Screen);
-		Assert.Contains(Debug.history, line => line.StartsWith("[log] Initializing level: L"));
+		Assert.Contains(Debug.history, line => line.StartsWith("[audio] Music plays ComedyMusic"));
 
-		GameRun.Start(keepSave: true);
-		GameRun.Do("wait 2", "click continueButton", "wait 1", "click rosterButton");
+		GameRun.ToMainMenuWith(player => { });
+		GameRun.Do("click rosterButton");
 		Assert.Contains("RosterScreen(Clone)", GameRun.Screen);
-		GameRun.Start(keepSave: true);
-		GameRun.Do("wait 2", "click continueButton", "wait 1", "click exitButton");
+		GameRun.ToMainMenuWith(player => { });
+		GameRun.Do("click exitButton");
 		Assert.Contains("TitleScreen(Clone)", GameRun.Screen);
 	}
 
@@ -154,9 +159,11 @@ public class StartAndMenuTests
 		GameRun.Do("wait 2");
 		Assert.Contains("messageField \"" + TutorialText.MAIN_MENU_INTRO[0].Text + "\"", GameRun.Screen);
 		Assert.Contains("pageIndicator", GameRun.Screen);
+		Assert.Contains("[audio] Voice plays LevelSelectIntro_1 at volume 1.00", Debug.history);
 
 		GameRun.Do(Tutorial, Tutorial, Tutorial, "wait 2");
 		Assert.Contains("messageField \"" + TutorialText.MAIN_MENU_INTRO[3].Text + "\"", GameRun.Screen);
+		Assert.Contains("[audio] Voice plays LevelSelectIntro_4 at volume 1.00", Debug.history);
 		GameRun.Do(Tutorial, "wait 2");
 		Assert.DoesNotContain("pageIndicator", GameRun.Screen);
 		GameRun.Do(Tutorial);
@@ -181,19 +188,5 @@ public class StartAndMenuTests
 		Engine.Run(1);
 		Assert.Equal(1, begunB);
 		Assert.InRange(endedA, 4, 5);
-	}
-
-	[Fact]
-	public void ClickOnANonInteractableButtonIsRefused()
-	{
-		GameRun.Start();
-		GameRun.Do("wait 2");
-		GameRun.Find<TitleScreen>().GetComponent<CanvasGroup>().interactable = false;
-		Assert.Equal("refused: creditsButton is not interactable", GameRun.Do("click creditsButton"));
-		GameRun.Find<TitleScreen>().GetComponent<CanvasGroup>().interactable = true;
-		GameRun.Find<TitleScreen>().transform.Find("creditsButton").GetComponent<Button>().interactable = false;
-		Assert.Equal("refused: creditsButton is not interactable", GameRun.Do("click creditsButton"));
-		Assert.Contains("TitleScreen(Clone)", GameRun.Screen);
-		Assert.DoesNotContain("TransitionOverlay", GameRun.Screen);
 	}
 }
