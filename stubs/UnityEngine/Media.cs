@@ -1,10 +1,9 @@
 // Stand-in for Unity's audio, particles, textures and cameras. Nothing is heard or drawn: a source
 // plays for its clip's length in simulated time, a camera renders blank pixels, and a texture
-// encodes to a real PNG of its pixels.
+// encodes to a real PNG of its pixels through StbImageWriteSharp.
 using System;
 using System.IO;
-using System.IO.Compression;
-using System.Linq;
+using StbImageWriteSharp;
 
 namespace UnityEngine
 {
@@ -67,7 +66,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
     public enum RenderTextureFormat { ARGB32 = 0 }
 
     public class Texture : Object
@@ -108,64 +107,21 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        /// <summary>An 8-bit RGBA PNG of the pixels, rows from the top.</summary>
+        /// <summary>An 8-bit RGBA PNG of the pixels, rows from the top, encoded by StbImageWriteSharp.</summary>
         public byte[] EncodeToPNG()
         {
-            MemoryStream raw = new MemoryStream();
-            for (int y = height - 1; y >= 0; y--)
-            {
-                raw.WriteByte(0);
+            byte[] rgba = new byte[width * height * 4];
+            for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
                 {
-                    Color c = GetPixel(x, y);
-                    foreach (float channel in new[] { c.r, c.g, c.b, c.a })
-                        raw.WriteByte((byte)Math.Round(Math.Clamp(channel, 0f, 1f) * 255));
+                    Color c = GetPixel(x, height - 1 - y);
+                    float[] channels = { c.r, c.g, c.b, c.a };
+                    for (int k = 0; k < 4; k++)
+                        rgba[(y * width + x) * 4 + k] = (byte)Math.Round(Math.Clamp(channels[k], 0f, 1f) * 255);
                 }
-            }
-            MemoryStream compressed = new MemoryStream();
-            using (ZLibStream z = new ZLibStream(compressed, CompressionLevel.Optimal, true))
-                raw.WriteTo(z);
-
             MemoryStream png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            byte[] header = new byte[13];
-            WriteBigEndian(header, 0, width);
-            WriteBigEndian(header, 4, height);
-            header[8] = 8;
-            header[9] = 6;
-            Chunk(png, "IHDR", header);
-            Chunk(png, "IDAT", compressed.ToArray());
-            Chunk(png, "IEND", new byte[0]);
+            new ImageWriter().WritePng(rgba, width, height, ColorComponents.RedGreenBlueAlpha, png);
             return png.ToArray();
-        }
-
-        static void WriteBigEndian(byte[] buffer, int at, int value)
-        {
-            buffer[at] = (byte)(value >> 24);
-            buffer[at + 1] = (byte)(value >> 16);
-            buffer[at + 2] = (byte)(value >> 8);
-            buffer[at + 3] = (byte)value;
-        }
-
-        static readonly uint[] crcTable = Enumerable.Range(0, 256).Select(n =>
-        {
-            uint c = (uint)n;
-            for (int k = 0; k < 8; k++)
-                c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
-            return c;
-        }).ToArray();
-
-        static void Chunk(Stream png, string type, byte[] data)
-        {
-            byte[] buffer = new byte[12 + data.Length];
-            WriteBigEndian(buffer, 0, data.Length);
-            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, buffer, 4);
-            data.CopyTo(buffer, 8);
-            uint crc = 0xFFFFFFFF;
-            for (int i = 4; i < 8 + data.Length; i++)
-                crc = crcTable[(crc ^ buffer[i]) & 0xFF] ^ (crc >> 8);
-            WriteBigEndian(buffer, 8 + data.Length, (int)~crc);
-            png.Write(buffer);
         }
     }
 
@@ -192,7 +148,6 @@ namespace UnityEngine
     {
         public RenderTexture targetTexture;
         public float orthographicSize = 5;
-        public int cullingMask = -1;
 
         public static Camera main
         {
