@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -89,7 +90,10 @@ public class DataAndProgressTests
 		Engine.Run(1);
 		Assert.Equal(1, calls);
 
-		Preloader fromList = Preloader.Create(new TextAsset("data/Traits\r\n\r\ndata/Levels\n"));
+		string list = Path.Combine(Resources.Folder, "PreloadList.txt");
+		File.WriteAllText(list, "data/Traits\r\n\r\ndata/Levels\n");
+		Preloader fromList = Preloader.Create(Resources.Load<TextAsset>("PreloadList"));
+		File.Delete(list);
 		fromList.LoadAll();
 		Assert.Equal(0f, fromList.percentComplete);
 		Engine.Frame();

@@ -53,11 +53,19 @@ static class GameRun
 	{
 		foreach (GameObject root in Engine.RootObjects)
 		{
-			T found = root.GetComponentInChildren<T>();
+			T found = Find<T>(root.transform);
 			if (found)
 				return found;
 		}
 		return null;
+	}
+
+	static T Find<T>(Transform node) where T : Component
+	{
+		T found = node.gameObject.activeInHierarchy ? node.GetComponent<T>() : null;
+		for (int child = 0; !found && child < node.childCount; child++)
+			found = Find<T>(node.GetChild(child));
+		return found;
 	}
 
 	/// <summary>A new game at the main menu, past its tutorial.</summary>

@@ -82,7 +82,7 @@ public class SoundTests
 	public void MusicFadeStatesHandOverAndStopInstantCutsAtOnce()
 	{
 		GameRun.Start();
-		MusicController music = SoundManager.Instance.GetComponentInChildren<MusicController>();
+		MusicController music = Source("Music").GetComponent<MusicController>();
 		AudioSource source = Source("Music");
 		Engine.Run(3);
 		music.volume = 0.8f;

@@ -154,7 +154,7 @@ public class StartAndMenuTests
 		GameRun.Start();
 		GameRun.Do("wait 2", "click newGameButton");
 		Engine.Run(0.5f);
-		string text = GameRun.Find<TutorialMessagePanel>().GetComponentInChildren<Text>().text;
+		string text = GameRun.Find<TutorialMessagePanel>().transform.Find("messageField").GetComponent<Text>().text;
 		Assert.InRange(text.Length, 1, TutorialText.MAIN_MENU_INTRO[0].Text.Length - 1);
 		GameRun.Do("wait 2");
 		Assert.Contains("messageField \"" + TutorialText.MAIN_MENU_INTRO[0].Text + "\"", GameRun.Screen);

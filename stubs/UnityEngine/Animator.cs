@@ -92,13 +92,11 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string name;
-        internal string layerName;
         internal float time;
 
         public float length { get; internal set; }
         public int shortNameHash { get { return Animator.StringToHash(name ?? ""); } }
         public float normalizedTime { get { return length > 0 ? time / length : (time > 0 ? 1 : 0); } }
-        public bool IsName(string stateName) { return stateName == name || stateName == layerName + "." + name; }
     }
 
     public class Animator : Behaviour
@@ -170,7 +168,7 @@ namespace UnityEngine
         {
             EnsureLayers();
             AnimatorState state = current[layerIndex];
-            return new AnimatorStateInfo { name = state?.name, layerName = layers[layerIndex].name, length = state?.length ?? 0, time = timeInState[layerIndex] };
+            return new AnimatorStateInfo { name = state?.name, length = state?.length ?? 0, time = timeInState[layerIndex] };
         }
 
         /// <summary>Jumps to the named state on the first layer that has it; a warning if none has.</summary>

@@ -89,7 +89,6 @@ namespace UnityEngine
                 Engine.roots.Add(this);
         }
 
-        public bool activeSelf { get { return m_Active; } }
         public bool activeInHierarchy
         {
             get { return m_Active && !isAsset && !m_Destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -143,19 +142,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T own = GetComponent<T>();
-            if (own != null && (object)own is Object o && o)
-                return own;
-            foreach (Transform child in transform.m_Children)
-            {
-                T found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null && (object)found is Object f && f)
-                    return found;
-            }
-            return default(T);
-        }
     }
 
     public class Component : Object
@@ -168,8 +154,6 @@ namespace UnityEngine
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
     }
 
     public class Behaviour : Component

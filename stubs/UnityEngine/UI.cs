@@ -119,14 +119,11 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData { }
 
-    public class PointerEventData : BaseEventData
-    {
-        public GameObject pointerPress;
-    }
+    public class PointerEventData : BaseEventData { }
 
-    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerClick = 4, EndDrag = 14 }
+    public enum EventTriggerType { PointerClick = 4 }
 
-    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -148,8 +145,6 @@ namespace UnityEngine.EventSystems
         }
 
         public void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
-        public void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
-        public void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
     }
 }
 

@@ -35,7 +35,7 @@ public static class Program
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
 		{
-			if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#"))
+			if (line.Trim().Length == 0)
 				continue;
 			Console.WriteLine("> " + line.Trim());
 			string said = EventSystem.Execute(line);
