@@ -11,9 +11,11 @@ public class CastingTests
 		return casting.transform.Find("ActorCard" + number).GetComponent<ActorCard>();
 	}
 
-	static string[] Round()
+	/// <summary>The current round's index and trait, as the log tells them.</summary>
+	static (int, string) Round()
 	{
-		return Debug.history.Last(line => line.Contains("Starting round")).Split(' ');
+		string[] words = Debug.history.Last(line => line.Contains("Starting round")).Split(' ');
+		return (int.Parse(words[3].TrimEnd(':')), words.Last());
 	}
 
 	/// <summary>The card's own lines of the screen.</summary>
@@ -40,8 +42,8 @@ public class CastingTests
 				GameRun.Do("wait 0.5");
 				continue;
 			}
-			string[] round = Round();
-			bool has = DataManager.Instance.GetSpecies(card.speciesID).HasTrait(round.Last());
+			(int round, string trait) = Round();
+			bool has = DataManager.Instance.GetSpecies(card.speciesID).HasTrait(trait);
 			if (oneWrong && wrong == 0)
 			{
 				GameRun.Do("click " + card.name + (has ? "/declineButton" : "/approveButton"));
@@ -55,7 +57,7 @@ public class CastingTests
 			if (!casting)
 				continue;
 			string shown = OnScreen(card);
-			Assert.Contains("starMount {Base Layer: " + (has ? "Stars" + (int.Parse(round[3].TrimEnd(':')) + 1) : "Dismissed") + "}", shown);
+			Assert.Contains("starMount {Base Layer: " + (has ? "Stars" + (round + 1) : "Dismissed") + "}", shown);
 			Assert.Equal(!has, shown.Contains("declineOverlay"));
 		}
 		return wrong;
@@ -173,8 +175,7 @@ public class CastingTests
 		GameRun.Do("wait 1");
 		Assert.Contains("notificationField \"Well done!\"", GameRun.Screen);
 
-		GameRun.Start(keepSave: true);
-		GameRun.Do("wait 2");
+		GameRun.ToTitle(keepSave: true);
 		Assert.Equal(new[] { Player.MovieGenre.COMEDY, Player.MovieGenre.ACTION }, Player.Instance.GetCompletedGenres("Lion"));
 
 		ScreenManager.Instance.ShowLevelCompleteScreen(new LevelInstance(level, Player.MovieGenre.COMEDY));

@@ -6,18 +6,10 @@ using Xunit;
 
 public class DataAndProgressTests
 {
-	/// <summary>Starts the game and waits for the title, which loads the saved game.</summary>
-	static Player AtTitle(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, bool keepSave = false)
-	{
-		GameRun.Start(platform, keepSave);
-		GameRun.Do("wait 2");
-		return Player.Instance;
-	}
-
 	[Fact]
 	public void GameDataReadsTheTablesAndTheNextLevelSkipsPrintedPosters()
 	{
-		Player player = AtTitle(RuntimePlatform.LinuxEditor);
+		Player player = GameRun.ToTitle(RuntimePlatform.LinuxEditor);
 		DataManager data = DataManager.Instance;
 
 		Assert.Equal(5, data.AllTraits.Count);
@@ -44,7 +36,7 @@ public class DataAndProgressTests
 	[Fact]
 	public void ProgressSavedInOneRunIsLoadedInTheNext()
 	{
-		Player player = AtTitle();
+		Player player = GameRun.ToTitle();
 		player.CompleteMovie("Lion", Player.MovieGenre.ACTION);
 		player.MarkMovieSeen("Lion", Player.MovieGenre.ACTION);
 		player.CompleteMovie("Frog", Player.MovieGenre.SCARY);
@@ -56,7 +48,7 @@ public class DataAndProgressTests
 		player.PrintingEnabled = false;
 		player.Save();
 
-		player = AtTitle(keepSave: true);
+		player = GameRun.ToTitle(keepSave: true);
 		Assert.True(player.HasProgress);
 		Assert.True(player.SeenGameplay);
 		Assert.False(player.SeenRoster);
@@ -70,7 +62,7 @@ public class DataAndProgressTests
 
 		player.ResetProgress();
 		player.Save();
-		player = AtTitle(keepSave: true);
+		player = GameRun.ToTitle(keepSave: true);
 		Assert.False(player.HasProgress);
 		Assert.Equal(0, player.CountUnlockedSpecies());
 		Assert.Equal(0.25f, player.MusicVolume);
@@ -103,7 +95,7 @@ public class DataAndProgressTests
 	[Fact]
 	public void GenreFlagsKeepCompleteAndSeenApart()
 	{
-		Player player = AtTitle();
+		Player player = GameRun.ToTitle();
 		Assert.False(player.IsSpeciesUnlocked("Hippo"));
 
 		player.CompleteMovie("Hippo", Player.MovieGenre.ACTION);
@@ -125,7 +117,7 @@ public class DataAndProgressTests
 	[Fact]
 	public void LevelWithNoCorrectActorIsNeverSkipped()
 	{
-		Player player = AtTitle();
+		Player player = GameRun.ToTitle();
 		DataManager data = DataManager.Instance;
 		Level level = new Level("X");
 		level.TargetTraitIDs.AddRange(new[] { "T0", "T2", "T3" });

@@ -40,6 +40,14 @@ static class GameRun
 		Engine.Run(1);
 	}
 
+	/// <summary>Starts the game and waits for the title, which loads the saved game.</summary>
+	public static Player ToTitle(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, bool keepSave = false)
+	{
+		Start(platform, keepSave);
+		Do("wait 2");
+		return Player.Instance;
+	}
+
 	/// <summary>Runs the commands; returns what the player said of them, a line each.</summary>
 	public static string Do(params string[] commands)
 	{
@@ -94,8 +102,7 @@ static class GameRun
 	/// <summary>At the main menu of a saved game whose progress the action sets.</summary>
 	public static void ToMainMenuWith(System.Action<Player> progress, RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
 	{
-		Start();
-		Do("wait 2");
+		ToTitle();
 		Player.Instance.SeenMainMenu = true;
 		progress(Player.Instance);
 		Player.Instance.Save();

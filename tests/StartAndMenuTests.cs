@@ -12,8 +12,7 @@ public class StartAndMenuTests
 	{
 		GameRun.Start();
 		GameRun.Do("wait 2", "click newGameButton", "wait 1", Tutorial, Tutorial, Tutorial, Tutorial, Tutorial);
-		GameRun.Start(keepSave: true);
-		GameRun.Do("wait 2");
+		GameRun.ToTitle(keepSave: true);
 	}
 
 	[Fact]
@@ -65,8 +64,7 @@ public class StartAndMenuTests
 	[Fact]
 	public void TransitionRunsItsActionAtBlackAndRefusesClicksMeanwhile()
 	{
-		GameRun.Start();
-		GameRun.Do("wait 2");
+		GameRun.ToTitle();
 		GameRun.Find<TitleScreen>().transform.Find("creditsButton").GetComponent<Button>().onClick.Invoke();
 		Engine.Run(0.3f);
 		Assert.Contains("TransitionOverlay {Base Layer: ToOn}", GameRun.Screen);
@@ -108,8 +106,7 @@ public class StartAndMenuTests
 		GameRun.Do("click resetProgressButton", "click closeButton");
 		Assert.DoesNotContain("SettingsPanel", GameRun.Screen);
 
-		GameRun.Start(keepSave: true);
-		GameRun.Do("wait 2");
+		GameRun.ToTitle(keepSave: true);
 		Assert.False(Player.Instance.HasProgress);
 		GameRun.Do("click settingsButton");
 		Assert.Contains("volumeSliderMusic [slider 0.30]", GameRun.Screen);
