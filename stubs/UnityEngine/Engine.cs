@@ -30,12 +30,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject root in roots.ToList())
-                foreach (GameObject go in Subtree(root))
-                {
-                    go.m_Destroyed = true;
-                    foreach (Component c in go.components)
-                        c.m_Destroyed = true;
-                }
+                MarkDestroyed(Subtree(root));
             roots.Clear();
             coroutines.Clear();
             requests.Clear();
@@ -214,6 +209,16 @@ namespace UnityEngine
             pendingDestroy.Add(obj);
         }
 
+        static void MarkDestroyed(List<GameObject> objects)
+        {
+            foreach (GameObject go in objects)
+            {
+                go.m_Destroyed = true;
+                foreach (Component c in go.components)
+                    c.m_Destroyed = true;
+            }
+        }
+
         static void ProcessDestroy()
         {
             while (pendingDestroy.Count > 0)
@@ -237,12 +242,7 @@ namespace UnityEngine
                         t.m_Parent.m_Children.Remove(t);
                     else
                         roots.Remove(go);
-                    foreach (GameObject o in all)
-                    {
-                        o.m_Destroyed = true;
-                        foreach (Component c in o.components)
-                            c.m_Destroyed = true;
-                    }
+                    MarkDestroyed(all);
                     foreach (Coroutine c in coroutines)
                         if (c.owner.m_Destroyed)
                             c.done = true;

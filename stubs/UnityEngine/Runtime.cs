@@ -139,8 +139,9 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        const string FileName = "PlayerPrefs.txt";
         static Dictionary<string, string> values;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
 
         static Dictionary<string, string> Values
         {
@@ -149,9 +150,8 @@ namespace UnityEngine
                 if (values == null)
                 {
                     values = new Dictionary<string, string>();
-                    string file = Path.Combine(Application.persistentDataPath, FileName);
-                    if (File.Exists(file))
-                        foreach (string line in File.ReadAllLines(file))
+                    if (File.Exists(FilePath))
+                        foreach (string line in File.ReadAllLines(FilePath))
                         {
                             int tab = line.IndexOf('\t');
                             if (tab > 0)
@@ -180,7 +180,7 @@ namespace UnityEngine
 
         public static void Save()
         {
-            File.WriteAllLines(Path.Combine(Application.persistentDataPath, FileName), Values.Select(p => p.Key + "\t" + p.Value));
+            File.WriteAllLines(FilePath, Values.Select(p => p.Key + "\t" + p.Value));
         }
     }
 
