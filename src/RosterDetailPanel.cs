@@ -92,14 +92,15 @@ public class RosterDetailPanel : MecanimEventHandler
 		SoundManager.Instance.onVoiceComplete -= Voice_onComplete;
 		SoundManager.Instance.StopVO();
 		voiceButton.interactable = true;
+		printButton.interactable = genres.Count > 0;
 
 		voiceID = "Description_" + species.ID;
 		ContentUtils.MountBioPic(actorMount, species.ID, actorBgMount);
 
 		SoundManager.Instance.PlaySFX("actors/actor_" + species.ID);
 
-		// A species with no completed genres gets zero pages, and SetGenreIndex would then index
-		// an empty list.
+		// A species with no completed genres gets zero pages, and SetGenreIndex then shows no
+		// poster.
 		genreSelector.PageCount = genres.Count;
 
 		// Opens on the first poster that has not been seen yet, or on the first poster when all
@@ -130,6 +131,12 @@ public class RosterDetailPanel : MecanimEventHandler
 	public void SetGenreIndex(int index)
 	{
 		genreIndex = index;
+
+		if (genres.Count == 0)
+		{
+			ContentUtils.ClearMount(posterMount);
+			return;
+		}
 
 		Species species = DataManager.Instance.AllSpecies[speciesIndex];
 		Player.MovieGenre genre = genres[genreIndex];

@@ -79,6 +79,15 @@ public class RosterAndAwardTests
 		Assert.Single(GameRun.Screen.Split('\n'), line => line.Contains("PageElement"));
 		Assert.False(Interactable("previousButton"));
 		Assert.False(Interactable("nextButton"));
+
+		// Seen but never completed: no genre, so no poster to show or print.
+		GameRun.ToMainMenuWith(player => player.MarkMovieSeen("Goldfish", Player.MovieGenre.COMEDY));
+		GameRun.Do("click rosterButton", "wait 1");
+		GameRun.ClickThroughMessages();
+		GameRun.Do("click Goldfish/unlockedButton");
+		Assert.DoesNotContain(Debug.history, line => line.StartsWith("[exception]"));
+		Assert.Equal(0, GameRun.Find<RosterDetailPanel>().transform.Find("posterMount").childCount);
+		Assert.False(Interactable("printButton"));
 	}
 
 	[Fact]
