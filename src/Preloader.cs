@@ -58,6 +58,7 @@ public class Preloader : MonoBehaviour
     /// </summary>
     public void LoadAll()
     {
+        _isDone = false;
         int count = _resourcePaths.Count;
         _requests = new List<ResourceRequest>(count);
         for (int index = 0; index < count; index++)

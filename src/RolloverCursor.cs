@@ -48,6 +48,8 @@ public class RolloverCursor : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 	{
 		cursorTexture = texture;
 		cursorPivot = pivot;
+		// Cleared so that ApplyCursor sets the new texture while hovered.
+		isCursorActive = false;
 		if (isMouseOver)
 			ApplyCursor();
 	}

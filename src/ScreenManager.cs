@@ -83,6 +83,7 @@ public class ScreenManager : MonoBehaviour
             // A 1x1 clear texture with hotspot zero replaces the cursor image, so nothing visible
             // is drawn where the cursor sits.
             texture.SetPixel(0, 0, Color.clear);
+            texture.Apply();
             Cursor.SetCursor(texture, Vector2.zero, CursorMode.ForceSoftware);
         }
 
