@@ -160,7 +160,7 @@ public class CastingScreen : MecanimEventHandler
 		}
 		while (ScreenManager.Instance.IsDialogOpen());
 
-		ContentUtils.MountPrefab(directorMount, "prefabs/MiscArtPieces/CharacterDirectorSuper");
+		ContentUtils.MountPrefab(directorMount, ContentUtils.DIRECTOR_SRC_ROUND_START);
 
 		ShowRoundInstructions();
 
@@ -171,7 +171,7 @@ public class CastingScreen : MecanimEventHandler
 		}
 		while (SoundManager.Instance.isVoicePlaying);
 
-		ContentUtils.MountPrefab(directorMount, "prefabs/MiscArtPieces/CharacterDirectorNormal");
+		ContentUtils.MountPrefab(directorMount, ContentUtils.DIRECTOR_SRC_IDLE);
 
 		GetComponent<CanvasGroup>().interactable = true;
 
@@ -199,7 +199,7 @@ public class CastingScreen : MecanimEventHandler
 	{
 		DisableCardInput();
 
-		ContentUtils.MountPrefab(directorMount, "prefabs/MiscArtPieces/CharacterDirectorSuper");
+		ContentUtils.MountPrefab(directorMount, ContentUtils.DIRECTOR_SRC_ROUND_START);
 
 		ShowRoundInstructions();
 
@@ -209,7 +209,7 @@ public class CastingScreen : MecanimEventHandler
 		}
 		while (SoundManager.Instance.isVoicePlaying);
 
-		ContentUtils.MountPrefab(directorMount, "prefabs/MiscArtPieces/CharacterDirectorNormal");
+		ContentUtils.MountPrefab(directorMount, ContentUtils.DIRECTOR_SRC_IDLE);
 
 		//bring in two new actors
 		activeCards[0] = PopWaitingActor();
@@ -291,7 +291,7 @@ public class CastingScreen : MecanimEventHandler
 				yield return new WaitForSeconds(0.5f);
 			}
 
-			ContentUtils.MountPrefab(directorMount, "prefabs/MiscArtPieces/CharacterDirectorHappy");
+			ContentUtils.MountPrefab(directorMount, ContentUtils.DIRECTOR_SRC_LEVEL_COMPLETE);
 
 			winner.ShowVictory(winnerIndex);
 
