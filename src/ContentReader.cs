@@ -12,8 +12,7 @@ public static class ContentReader
     public static List<Trait> ReadTraitTable(string resourcePath)
     {
         // A missing resource leaves textAsset null, and reading .text then throws.
-        Object resObject = Resources.Load(resourcePath);
-        TextAsset textAsset = (TextAsset)resObject;
+        TextAsset textAsset = Resources.Load<TextAsset>(resourcePath);
         // String always first table, so first index is 1
         string[,] grid = CSVReader.SplitCsvGrid(textAsset.text);
         int listLength = grid.GetLength(1) - 2;
@@ -32,8 +31,7 @@ public static class ContentReader
 
     public static List<Species> ReadSpeciesTable(string resourcePath)
     {
-        Object resObject = Resources.Load(resourcePath);
-        TextAsset textAsset = (TextAsset)resObject;
+        TextAsset textAsset = Resources.Load<TextAsset>(resourcePath);
         string[,] grid = CSVReader.SplitCsvGrid(textAsset.text);
         // The last value of the first index is never read as a trait flag.
         int rowCount = grid.GetLength(0) - 1;
@@ -64,8 +62,7 @@ public static class ContentReader
 
     public static List<Level> ReadLevelTable(string resourcePath)
     {
-        Object resObject = Resources.Load(resourcePath);
-        TextAsset textAsset = (TextAsset)resObject;
+        TextAsset textAsset = Resources.Load<TextAsset>(resourcePath);
         string[,] grid = CSVReader.SplitCsvGrid(textAsset.text);
         int listLength = grid.GetLength(1) - 2;
         int firstIndex = 2; // Start at 2 due to human crap & CVS Reader bug
