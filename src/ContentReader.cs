@@ -66,7 +66,7 @@ public static class ContentReader
         string[,] grid = CSVReader.SplitCsvGrid(textAsset.text);
         int listLength = grid.GetLength(1) - 2;
         int firstIndex = 2; // Start at 2 due to human crap & CVS Reader bug
-        List<Level> speciesList = new List<Level>(listLength - firstIndex);
+        List<Level> levels = new List<Level>(listLength - firstIndex);
         for (int colIndex = firstIndex; colIndex < listLength; colIndex++)
         {
             Level level = new Level(
@@ -75,8 +75,8 @@ public static class ContentReader
             // cell adds one empty string.
             level.TargetTraitIDs.AddRange(grid[1, colIndex].Split(','));
             level.CandidateSpeciesIDs.AddRange(grid[2, colIndex].Split(','));
-            speciesList.Add(level);
+            levels.Add(level);
         }
-        return speciesList;
+        return levels;
     }
 }
