@@ -35,14 +35,14 @@ public class LevelCompleteScreen : MonoBehaviour
 
 		// Both checks run before CompleteMovie below, so they read the state from before this
 		// level was recorded.
-		bool isNewActor = Player.Instance.IsSpeciesUnlocked(s.ID);
-		bool isNewMovie = Player.Instance.IsMovieComplete(s.ID, level.Genre);
+		bool wasActorUnlocked = Player.Instance.IsSpeciesUnlocked(s.ID);
+		bool wasMovieComplete = Player.Instance.IsMovieComplete(s.ID, level.Genre);
 
-		if (isNewMovie)
+		if (wasMovieComplete)
 		{
 			notificationField.text = "Well done!";
 		}
-		else if (isNewActor)
+		else if (wasActorUnlocked)
 		{
 			notificationField.text = string.Format("New {0} poster unlocked!", s.Name);
 		}
